@@ -37,8 +37,9 @@ public static class Program {
     // "N [Key ...]" holds the keys for N frames, each pressed on the first; "mouse X Y", "click NAME" and "slide NAME V" take one frame.
     public static string Run(string line) {
         var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        int frames = w.Length > 0 && int.TryParse(w[0], out int n) ? n : 1;
-        if (w.Length > 0 && int.TryParse(w[0], out _) && frames >= 0) {
+        int frames = 1;
+        if (w.Length > 0 && int.TryParse(w[0], out int n) && n >= 0) {
+            frames = n;
             var keys = new List<KeyCode>();
             foreach (var k in w.Skip(1)) {
                 if (!Enum.TryParse(k, out KeyCode key)) {

@@ -5,7 +5,7 @@ using System.Linq;
 namespace UnityEngine {
     public class AudioSource : Behaviour {
         public float volume = 1, pitch = 1;
-        public bool isPlaying;
+        public bool isPlaying { get; private set; }
         bool paused;
 
         public void Play() { isPlaying = true; paused = false; }

@@ -22,7 +22,6 @@ namespace UnityEngine {
             objects.Clear();
             toDestroy.Clear();
             waiting.Clear();
-            Scenes.Clear();
             SceneManager.Reset();
             PlayerPrefs.prefs.Clear();
             Hold();
@@ -77,7 +76,12 @@ namespace UnityEngine {
         internal static IEnumerable<GameObject> Active() => objects.Where(g => g.Alive && g.activeInHierarchy);
         static List<MonoBehaviour> Behaviours() => Active().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
         internal static bool Runs(MonoBehaviour b) => b && b.enabled && b.gameObject.activeInHierarchy;
-        static void Call(string method) => Behaviours().Where(Runs).ToList().ForEach(b => { if (Runs(b)) b.Send(method); });
+
+        static void Call(string method) {
+            foreach (var b in Behaviours()) {
+                if (Runs(b)) { b.Send(method); }
+            }
+        }
 
         internal static void Wait(MonoBehaviour b, float seconds, string method, IEnumerator routine) => waiting.Add((b, now + seconds, method, routine));
 
@@ -94,6 +98,7 @@ namespace UnityEngine {
 
     public enum KeyCode { W, A, S, D, UpArrow, DownArrow, LeftArrow, RightArrow, Space, Escape, Tab, LeftControl, Return }
 
+    // The keys that the host holds this frame; GetAxis is not smoothed, it answers as GetAxisRaw.
     public static class Input {
         internal static HashSet<KeyCode> held = new(), down = new();
         public static Vector3 mousePosition;
