@@ -73,10 +73,8 @@ namespace UnityEngine {
         public static Color green => new Color(0, 1, 0);
         public static Color blue => new Color(0, 0, 1);
         public static Color white => new Color(1, 1, 1);
-        public static Color Lerp(Color x, Color y, float t) {
-            t = Mathf.Clamp(t, 0, 1);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
+        public static Color Lerp(Color x, Color y, float t) =>
+            new Color(Mathf.Lerp(x.r, y.r, t), Mathf.Lerp(x.g, y.g, t), Mathf.Lerp(x.b, y.b, t), Mathf.Lerp(x.a, y.a, t));
         public static Color operator *(Color c, float f) => new Color(c.r * f, c.g * f, c.b * f, c.a * f);
     }
 }
