@@ -17,23 +17,23 @@ public class Score : MonoBehaviour
 
 	private static string gameVersion = "2.0";
 
-	public static void setPlayerPrefsInt(string s, int value)
+	public static void setPlayerPrefsInt(string key, int value)
 	{
-		PlayerPrefs.SetInt("Version_" + gameVersion + "_" + s, value);
+		PlayerPrefs.SetInt("Version_" + gameVersion + "_" + key, value);
 	}
 
-	public static int getPlayerPrefsInt(string s, int defaultvalue)
+	public static int getPlayerPrefsInt(string key, int defaultValue)
 	{
-		return PlayerPrefs.GetInt("Version_" + gameVersion + "_" + s, defaultvalue);
+		return PlayerPrefs.GetInt("Version_" + gameVersion + "_" + key, defaultValue);
 	}
 
 	// Start is called before the first frame update
 	private void Start()
 	{
 		var timer = getPlayerPrefsInt("Score_timer", 0);
-		var saot = getPlayerPrefsInt("Score_saot", 0);
+		var secondsLeft = getPlayerPrefsInt("Score_saot", 0);
 		var coins = getPlayerPrefsInt("Score_coins", 0);
-		var timeScore = saot * scorePerSecond;
+		var timeScore = secondsLeft * scorePerSecond;
 		var coinScore = coins * scorePerCoin;
 		var totalScore = timeScore + coinScore;
 		setPlayerPrefsInt("Score_total", totalScore);
@@ -45,7 +45,7 @@ public class Score : MonoBehaviour
 		}
 
 		if (secondsLeftText) {
-			secondsLeftText.text = saot.ToString();
+			secondsLeftText.text = secondsLeft.ToString();
 		}
 		if (scorePerSecondText) {
 			scorePerSecondText.text = scorePerSecond.ToString();
