@@ -47,7 +47,7 @@ public class PlayerPhysics : MonoBehaviour {
 	public GameObject WallSensorIndicator;
 	float brakingStrength = .000150f;
 	[SerializeField] private float brakingValue;
-	float maxBreakingValue = 0.004f;
+	float maxBrakingValue = 0.004f;
 	public GameObject ceiling;
 
 	public Vector3 debugVelocity;
@@ -70,7 +70,7 @@ public class PlayerPhysics : MonoBehaviour {
 		}
 	}
 
-	float newGetGroundDistance()
+	float getGroundDistance()
 	{
 		float distance = Mathf.Infinity;
 		RaycastHit hit;
@@ -95,7 +95,7 @@ public class PlayerPhysics : MonoBehaviour {
 	{
 		var v = rb.velocity;
 
-		groundDistance = newGetGroundDistance();
+		groundDistance = getGroundDistance();
 
 		float gravity;
 
@@ -206,7 +206,7 @@ public class PlayerPhysics : MonoBehaviour {
 		}
 
 		if (player.braking) {
-			if (brakingValue < maxBreakingValue) {
+			if (brakingValue < maxBrakingValue) {
 				brakingValue += brakingStrength;
 			}
 			rb.velocity = rb.velocity * Mathf.Max(0, 1 - brakingValue);
