@@ -168,7 +168,7 @@ public class GameManager : MonoBehaviour {
             currentDestination.Activate();
         }
     }
-    void logPlayerScore() {
+    void savePlayerScore() {
         int finalTime = Mathf.FloorToInt(timer + 0.99f);
         Score.setPlayerPrefsInt("Score_timer", (int)startingTimer);
         Score.setPlayerPrefsInt("Score_saot", finalTime);
@@ -178,7 +178,7 @@ public class GameManager : MonoBehaviour {
     public void gameOver(bool win) {
         gameIsOver = true;
         if (win) {
-            logPlayerScore();
+            savePlayerScore();
             LevelManager.Instance.otherSounds[0].Play();
             LevelManager.Instance.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + 1);
         } else {
