@@ -90,7 +90,6 @@ public class Coin : MonoBehaviour {
 
     void merges() {
         mergingTimer = Mathf.Max(0f, mergingTimer - Time.fixedDeltaTime);
-        Mathf.InverseLerp(0f, mergingTime, mergingTimer);
         Vector3 target = Player.Instance.transform.position + Vector3.Lerp(Vector3.zero, mergingStartOffset, Mathf.InverseLerp(0f, mergingTime, mergingTimer));
         if (Vector3.Distance(transform.position, target) < Vector3.Distance(transform.position, Player.Instance.transform.position)) {
             transform.position = target;

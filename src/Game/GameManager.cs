@@ -92,7 +92,7 @@ public class GameManager : MonoBehaviour {
         string result = minutesText + secondsText;
 
         if (timerText.text != result && Time.time > 0.2f) {
-            timerText.text = minutesText + secondsText;
+            timerText.text = result;
             timerSound.Play();
         }
 
