@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -53,7 +52,7 @@ public class LevelManager : MonoBehaviour {
         alphaChange = Time.deltaTime / transitionTime;
         if (transitionState == TransitionState.FADE_IN) {
             if (currentSceneAudio && currentSceneAudio.volume < targetVolume) {
-                currentSceneAudio.volume = Mathf.Min(currentSceneAudio.volume + (targetVolume) * alphaChange, targetVolume);
+                currentSceneAudio.volume = Mathf.Min(currentSceneAudio.volume + targetVolume * alphaChange, targetVolume);
             }
             transitionBlackScreen.alpha = Mathf.Max(0, transitionBlackScreen.alpha - alphaChange);
             if (transitionBlackScreen.alpha == 0) {
@@ -61,7 +60,7 @@ public class LevelManager : MonoBehaviour {
             }
         } else if (transitionState == TransitionState.FADE_OUT) {
             if (currentSceneAudio && currentSceneAudio.volume > targetVolume) {
-                currentSceneAudio.volume = Mathf.Max(currentSceneAudio.volume - (volumeRange) * alphaChange, 0);
+                currentSceneAudio.volume = Mathf.Max(currentSceneAudio.volume - volumeRange * alphaChange, 0);
             }
             transitionBlackScreen.alpha = Mathf.Min(1, transitionBlackScreen.alpha + (alphaChange * alphaRange));
             if (transitionBlackScreen.alpha == 1) {
@@ -82,7 +81,7 @@ public class LevelManager : MonoBehaviour {
         transitionState = TransitionState.FADE_IN;
         transitionBlackScreen.blocksRaycasts = false;
 
-        int sceneIndex = UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
+        int sceneIndex = SceneManager.GetActiveScene().buildIndex;
         if (currentSceneIndex != sceneIndex) {
             AudioSource previousSceneAudio = getSceneAudio(currentSceneIndex);
             currentSceneAudio = getSceneAudio(sceneIndex);
