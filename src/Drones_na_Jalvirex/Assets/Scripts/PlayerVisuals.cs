@@ -36,9 +36,9 @@ public class PlayerVisuals : MonoBehaviour {
 
 	void handleReactor()
 	{
-		var t = Mathf.InverseLerp(0, (player.maxForwardVelocity * player.boostValue), Mathf.Clamp(rb.velocity.magnitude, 0, player.maxForwardVelocity * player.boostValue));
+		var t = Mathf.InverseLerp(0, player.maxForwardVelocity * player.boostValue, Mathf.Clamp(rb.velocity.magnitude, 0, player.maxForwardVelocity * player.boostValue));
 		var dark = new Color(0f, 0f, 0f, 0f);
-		var dark2 = new Color(0f, 0f, 0f);
+		var opaqueDark = new Color(0f, 0f, 0f);
 		var bright = new Color(0f, 175f, 255f);
 		reactorMat.color = Color.Lerp(dark, bright, t * reactorLightBrightness);
 
@@ -54,7 +54,7 @@ public class PlayerVisuals : MonoBehaviour {
 		}
 		reactorMat.SetColor("_EmissionColor", Color.Lerp(dark, bright, t) * usedBrightness);
 
-		reactorParticlesMat.SetColor("_BaseColor", Color.Lerp(dark, dark2, Mathf.Clamp(((t * 2) - .5f), 0, 1)));
+		reactorParticlesMat.SetColor("_BaseColor", Color.Lerp(dark, opaqueDark, Mathf.Clamp(t * 2 - .5f, 0, 1)));
 
 		if (player.boost) { if (!reactorBoostParticles.isEmitting) { reactorBoostParticles.Play(); } }
 		else if (reactorBoostParticles.isEmitting) { reactorBoostParticles.Stop(); }
